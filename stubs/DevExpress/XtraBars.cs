@@ -129,6 +129,7 @@ namespace DevExpress.XtraBars
 		/// </summary>
 		protected virtual void Refresh()
 		{
+			bool shown = (this.visibility != BarItemVisibility.Never);
 			foreach (ToolStripItem link in this.links)
 			{
 				if (!(link is ToolStripProgressBar))
@@ -136,11 +137,11 @@ namespace DevExpress.XtraBars
 					link.Text = this.caption;
 				}
 				link.Enabled = this.enabled;
-				link.Available = (this.visibility != BarItemVisibility.Never);
+				link.Available = shown;
 				ToolStripControlHost host = link as ToolStripControlHost;
 				if (host != null)
 				{
-					host.Control.Visible = link.Available;
+					host.Control.Visible = shown;
 				}
 				if (link.Owner != null)
 				{

@@ -3,7 +3,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DevExpress.XtraTreeList.Columns;
 
 namespace DevExpress.XtraTreeList
 {
@@ -39,20 +38,8 @@ namespace DevExpress.XtraTreeList
 		{
 		}
 
-		/// <summary>
-		/// Orders the columns by VisibleIndex and shares the width between them.
-		/// </summary>
 		public void EndInit()
 		{
-			foreach (ColumnHeader header in this.Columns)
-			{
-				TreeListColumn column = header as TreeListColumn;
-				if (column != null)
-				{
-					column.DisplayIndex = column.VisibleIndex;
-				}
-				header.Width = this.ClientSize.Width / this.Columns.Count;
-			}
 		}
 
 		public void BeginUnboundLoad()
@@ -60,9 +47,13 @@ namespace DevExpress.XtraTreeList
 			this.BeginUpdate();
 		}
 
+		/// <summary>
+		/// Shows the rows loaded, each column as wide as its texts.
+		/// </summary>
 		public void EndUnboundLoad()
 		{
 			this.EndUpdate();
+			this.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
 		}
 
 		/// <summary>
@@ -116,7 +107,14 @@ namespace DevExpress.XtraTreeList.Columns
 
 		public bool Visible { get; set; }
 
-		public int VisibleIndex { get; set; }
+		/// <summary>
+		/// The column's place among the shown columns.
+		/// </summary>
+		public int VisibleIndex
+		{
+			get { return this.DisplayIndex; }
+			set { this.DisplayIndex = value; }
+		}
 
 		public TreeListOptionsColumn OptionsColumn
 		{
