@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
+using TuffFirmwareUpgrade.CommandLineModel;
 
 namespace TuffFirmwareUpgrade.Tests
 {
@@ -44,16 +46,21 @@ namespace TuffFirmwareUpgrade.Tests
 	}
 
 	/// <summary>
-	/// The instrument's stand-in, version 109.08-45 with 5.12 volts, on end B of a pair.
+	/// The instrument's stand-in, version 109.08-45 with 5.12 volts unless told otherwise, on end
+	/// B of a pair.
 	/// </summary>
 	public class Instrument : Pty
 	{
 		private readonly Process process;
 		public readonly List<string> Lines = new List<string>();
 
-		public Instrument()
+		public Instrument() : this("5.12")
 		{
-			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Instrument.exe") + "\" " + this.B + " 109.08-45 5.12");
+		}
+
+		internal Instrument(string volts)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Instrument.exe") + "\" " + this.B + " 109.08-45 " + volts);
 			start.UseShellExecute = false;
 			start.RedirectStandardOutput = true;
 			this.process = Process.Start(start);
@@ -194,15 +201,37 @@ namespace TuffFirmwareUpgrade.Tests
 			}
 		}
 
+		/// <summary>
+		/// Clicks Perform upgrade for the image as a user does, once the button is enabled, waits
+		/// until the worker is idle again and hands back the status history's lines.
+		/// </summary>
+		private string[] PerformUpgrade(string path)
+		{
+			Ui.Run(() => Ui.Set(this.form, "ImageFilePathText", path));
+			Button button = (Button)Ui.Call(this.form, "performUpgrade");
+			for (int i = 0; i < 600 && !Ui.Run(() => button.Enabled); i++)
+			{
+				Thread.Sleep(50);
+			}
+			Ui.Run(() => button.PerformClick());
+			for (int i = 0; i < 600 && Ui.Run(() => Ui.Call(Ui.Call(this.form, "communicationWorkerThread"), "CommunicationMode").ToString()) != "IDLE"; i++)
+			{
+				Thread.Sleep(50);
+			}
+			return Ui.Run(() => ((Control)Ui.Call(this.form, "statusHistory")).Text).Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+		}
+
 		[Fact]
 		public void UpgradeSendsTheImageThatTheInstrumentReceives()
 		{
 			Image image = new Image(2);
-			Assert.True(this.CheckFile(image.Write(this.instrument.Folder)));
 			int before = this.instrument.Lines.Count;
+			int asked = Ui.Messages.Count;
 
-			Assert.True(this.form.UpgradeFirmware());
+			string[] status = this.PerformUpgrade(image.Write(this.instrument.Folder));
 
+			Assert.StartsWith("You are about to upgrade using a newer version", Ui.Messages.Skip(asked).Single());
+			Assert.Equal(new string[] { "Checking image file.", "Looking for tuff.", "Sending restart to boot code.", "Sending start bootstrap to boot code.", "Sending boot code.", "Executing boot code.", "Sending base code.", "Sending page: 0.", "Sending page: 1.", "Eeprom to Flash", "Upgrade Success" }, status);
 			string[] report = this.instrument.WaitForLines(before + 5).Skip(before).ToArray();
 			Assert.Equal("eeprom to flash: 4 areas", report[0]);
 			int[] starts = { 48, 8240, 45104, 45104 + 0x5000 };
@@ -211,6 +240,31 @@ namespace TuffFirmwareUpgrade.Tests
 				int blocks = (image.Areas[area].Length + 127) / 128;
 				int sum = Image.Sum(image.Bytes, starts[area], blocks * 128);
 				Assert.EndsWith(string.Format(": {0} blocks, sum {1:X4}", blocks, sum), report[area + 1]);
+			}
+		}
+
+		[Fact]
+		public void ALowBatteryStopsTheUpgradeUnlessEngineering()
+		{
+			using (Instrument low = new Instrument("4.50"))
+			{
+				this.form.Port.CommunicationSettings = new string[] { low.A, "N" };
+				string path = new Image(1).Write(low.Folder);
+
+				string[] status = this.PerformUpgrade(path);
+				Assert.Equal("The tuff is indicating a low battery below the usable limit of 4.88 volts.", status.Last());
+				Thread.Sleep(500);
+				Assert.Single(low.Lines);
+
+				try
+				{
+					CommandLine.Process(new string[] { "/engineering" });
+					Assert.Equal("Upgrade Success", this.PerformUpgrade(path).Last());
+				}
+				finally
+				{
+					CommandLine.Process(null);
+				}
 			}
 		}
 
