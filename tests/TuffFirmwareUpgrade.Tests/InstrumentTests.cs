@@ -209,15 +209,9 @@ namespace TuffFirmwareUpgrade.Tests
 		{
 			Ui.Run(() => Ui.Set(this.form, "ImageFilePathText", path));
 			Button button = (Button)Ui.Call(this.form, "performUpgrade");
-			for (int i = 0; i < 600 && !Ui.Run(() => button.Enabled); i++)
-			{
-				Thread.Sleep(50);
-			}
+			Ui.WaitUntil(() => button.Enabled, 600);
 			Ui.Run(() => button.PerformClick());
-			for (int i = 0; i < 600 && Ui.Run(() => Ui.Call(Ui.Call(this.form, "communicationWorkerThread"), "CommunicationMode").ToString()) != "IDLE"; i++)
-			{
-				Thread.Sleep(50);
-			}
+			Ui.WaitUntil(() => Ui.Call(Ui.Call(this.form, "communicationWorkerThread"), "CommunicationMode").ToString() == "IDLE", 600);
 			return Ui.Run(() => ((Control)Ui.Call(this.form, "statusHistory")).Text).Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 		}
 

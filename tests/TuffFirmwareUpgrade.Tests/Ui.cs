@@ -119,6 +119,18 @@ namespace TuffFirmwareUpgrade.Tests
 		}
 
 		/// <summary>
+		/// Waits until the condition, read on the window thread, holds, looking every 50 ms for as
+		/// many times as given.
+		/// </summary>
+		public static void WaitUntil(Func<bool> condition, int tries = 100)
+		{
+			for (int i = 0; i < tries && !Run(condition); i++)
+			{
+				Thread.Sleep(50);
+			}
+		}
+
+		/// <summary>
 		/// The program's start-up sequence for a settings folder of its own.
 		/// </summary>
 		public static void Start(string env)

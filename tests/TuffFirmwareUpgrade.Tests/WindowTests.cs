@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using TuffFirmwareUpgrade.HelpModel;
@@ -75,10 +74,7 @@ namespace TuffFirmwareUpgrade.Tests
 				Assert.False(ports.Enabled);
 				((Button)Ui.Call(options, button)).PerformClick();
 			});
-			for (int i = 0; i < 100 && Ui.Run(() => Application.OpenForms.OfType<SerialOptionForm>().Any()); i++)
-			{
-				Thread.Sleep(50);
-			}
+			Ui.WaitUntil(() => !Application.OpenForms.OfType<SerialOptionForm>().Any());
 		}
 
 		[Fact]
