@@ -2195,12 +2195,12 @@ namespace TuffFirmwareUpgrade
 
             // Construct version
             result =
-                path.Substring(3, 3) + "." +
-                path.Substring(8, 2) + "-" +
-                path.Substring(11, 2);
+                path.Substring(2, 3) + "." +
+                path.Substring(9, 2) + "-" +
+                path.Substring(12, 2);
 
-            // Characters 3-5, 8-9 and 11-12 of the file name form "AAA.BB-CC". A name such as
-            // "ab-109-c08-45.bin" gives "109.08-45".
+            // Characters 2-4, 9-10 and 12-13 of the file name form "AAA.BB-CC". A name such as
+            // "YT109V01.08-45.bin" gives "109.08-45".
             return result;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using System.Xml;
 using System.Windows.Forms;
 using System.Reflection;
@@ -209,11 +210,13 @@ namespace TuffFirmwareUpgrade.IniFileModel
 			try
 			{				
 				xmlDocument = new XmlDocument();
-				StreamReader reader = new StreamReader(path, encoding);
-				XmlTextReader xmlReader = new XmlTextReader(reader);
-				xmlDocument.Load(xmlReader);
-				xmlReader.Close();
-				reader.Close();
+				using (StreamReader reader = new StreamReader(path, encoding))
+				{
+					XmlTextReader xmlReader = new XmlTextReader(reader);
+					xmlDocument.Load(xmlReader);
+					xmlReader.Close();
+					reader.Close();
+				}
 			}
 			catch (Exception e)
 			{
@@ -279,9 +282,11 @@ namespace TuffFirmwareUpgrade.IniFileModel
 
 			try
 			{
-				StreamWriter writer = new StreamWriter(path, false, encoding);
-				xmlDocument.Save(writer);
-				writer.Close();
+				using (StreamWriter writer = new StreamWriter(path, false, encoding))
+				{
+					xmlDocument.Save(writer);
+					writer.Close();
+				}
 			}
 			catch (Exception e)
 			{
@@ -311,14 +316,15 @@ namespace TuffFirmwareUpgrade.IniFileModel
 				
 				XmlDocument defaultXmlDocument	= new XmlDocument ();
 				XmlTextReader xmlTextReader		= new XmlTextReader (stream);
-				XmlTextWriter xmlTextWriter		= new XmlTextWriter (path, encoding);
-		        
-				defaultXmlDocument.Load(xmlTextReader);
-				defaultXmlDocument.Save(xmlTextWriter);
+				using (XmlTextWriter xmlTextWriter = new XmlTextWriter (path, encoding))
+				{
+					defaultXmlDocument.Load(xmlTextReader);
+					defaultXmlDocument.Save(xmlTextWriter);
 
-				xmlTextReader.Close();
-				xmlTextWriter.Close();
-				stream.Close();
+					xmlTextReader.Close();
+					xmlTextWriter.Close();
+					stream.Close();
+				}
 			}
 			catch (Exception e)
 			{
@@ -550,10 +556,9 @@ namespace TuffFirmwareUpgrade.IniFileModel
 		{
 			try
 			{
-				// Write and read both follow the current culture, which /language can change. For
-				// example, 1.5 saved under de-DE is stored as "1,5", and reading it under en-US
-				// treats the comma as a group separator and gives 15.
-				return Convert.ToDouble(ReadString(section, entry, Convert.ToString(defaultValue)));
+				// Write and read both use the invariant culture, so a value saved under one
+				// /language reads back the same under another.
+				return Convert.ToDouble(ReadString(section, entry, Convert.ToString(defaultValue, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
 			}
 			catch (Exception)
 			{
@@ -569,7 +574,7 @@ namespace TuffFirmwareUpgrade.IniFileModel
 		/// <param name="newValue">Value to write</param>
 		public static void WriteDouble(string section, string entry, double newValue)
 		{
-			WriteString(section, entry, Convert.ToString(newValue));
+			WriteString(section, entry, Convert.ToString(newValue, CultureInfo.InvariantCulture));
 		}
 
 		#endregion
@@ -624,9 +629,10 @@ namespace TuffFirmwareUpgrade.IniFileModel
 			XmlNode xmlNode = xmlElement.SelectSingleNode(GetSectionPath(section));
 			if (xmlNode != null)
 			{
-				// Only the first matching section is removed. Removal does not set dirty, so Write
-				// saves it only if some other write happened too.
+				// Only the first matching section is removed. Removal sets dirty, so Write saves
+				// it.
 				xmlElement.RemoveChild(xmlNode);
+				dirty = true;
 			}
 
 			return true;

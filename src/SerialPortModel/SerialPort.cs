@@ -377,6 +377,8 @@ namespace TuffFirmwareUpgrade.SerialPortModel
                 	System.Threading.Thread.Sleep(250);
 				}
 
+				// An open that leaves the port closed without an exception is a failure too.
+				result = this.port.IsOpen;
 				if (this.port.IsOpen)
 				{
 					this.openCount ++;

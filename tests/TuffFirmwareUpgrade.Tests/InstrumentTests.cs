@@ -157,7 +157,7 @@ namespace TuffFirmwareUpgrade.Tests
 			{
 				bytes[changedByte] ^= 0x5A;
 			}
-			string path = Path.Combine(folder, "yt-109-v09-00.bin");
+			string path = Path.Combine(folder, "YT109V01.09-00.bin");
 			File.WriteAllBytes(path, bytes);
 			return path;
 		}

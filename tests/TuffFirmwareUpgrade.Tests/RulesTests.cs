@@ -57,7 +57,10 @@ namespace TuffFirmwareUpgrade.Tests
 			Assert.Equal(0.5, IniFile.ReadDouble("s", "double", 0));
 			Assert.Equal(string.Empty, IniFile.ReadString("s", "empty", "default"));
 			Assert.Equal("default", IniFile.ReadString("s", "missing", "default"));
+			Assert.True(IniFile.Write());
 			Assert.True(IniFile.DeleteSection("gone"));
+			Assert.True(IniFile.Write());
+			Ui.Start("rules");
 			Assert.False(IniFile.TestForSection("gone"));
 			Assert.True(IniFile.TestForSection("s"));
 
@@ -83,15 +86,15 @@ namespace TuffFirmwareUpgrade.Tests
 				return (MainForm.EFirmwareCompareResult)Ui.Call(form, "CompareVersion");
 			});
 
-			Assert.Equal("109.08-45", Ui.Call(form, "ExtractVersionFromPath", "/images/ab-109-c08-45.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.SAME, compare("109.08-45", "ab-109-c08-45.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.OLDER, compare("109.08-45", "ab-109-c08-44.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.OLDER, compare("109.08-45", "ab-109-c07-99.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.NEWER, compare("109.08-45", "ab-109-c09-00.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.NEWER, compare("026.35", "ab-026-c35-01.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.DIFFERENT_TYPE, compare("109.08-45", "ab-026-c08-45.bin"));
+			Assert.Equal("109.08-45", Ui.Call(form, "ExtractVersionFromPath", "/images/YT109V01.08-45.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.SAME, compare("109.08-45", "YT109V01.08-45.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.OLDER, compare("109.08-45", "YT109V01.08-44.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.OLDER, compare("109.08-45", "YT109V01.07-99.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.NEWER, compare("109.08-45", "YT109V01.09-00.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.NEWER, compare("026.35", "YT026V01.35-01.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.DIFFERENT_TYPE, compare("109.08-45", "YT026V01.08-45.bin"));
 			Assert.Equal(MainForm.EFirmwareCompareResult.UNKNOWN, compare("109.08-45", "short.bin"));
-			Assert.Equal(MainForm.EFirmwareCompareResult.UNKNOWN, compare(null, "ab-109-c08-45.bin"));
+			Assert.Equal(MainForm.EFirmwareCompareResult.UNKNOWN, compare(null, "YT109V01.08-45.bin"));
 		}
 
 		[Fact]
