@@ -54,7 +54,7 @@ namespace TuffFirmwareUpgrade
         private DevExpress.XtraEditors.SimpleButton performUpgrade;
         private DevExpress.XtraBars.BarButtonItem communicationItem;
         private DevExpress.XtraBars.Ribbon.RibbonPage instrumentPage;
-        private DevExpress.XtraBars.Ribbon.RibbonPageGroup optionsPage;
+        private DevExpress.XtraBars.Ribbon.RibbonPageGroup optionsGroup;
         private DevExpress.XtraEditors.MemoEdit statusHistory;
         private DevExpress.XtraEditors.Repository.RepositoryItemProgressBar statusBarProgressBar;
         private DevExpress.XtraBars.BarButtonItem statusCancelItem;
@@ -187,11 +187,11 @@ namespace TuffFirmwareUpgrade
         private uint BOOT_START_ADDRESS = 57344;
         private uint BASE_MAX_ADDRESS = 32767;
         private uint PAGE0_START_ADDRESS = 32768;
-        private uint PAGE1_STRAT_ADDRESS = 98304;
+        private uint PAGE1_START_ADDRESS = 98304;
         private uint PAGE2_START_ADDRESS = 163840;
-        private uint PAGE3_STRAT_ADDRESS = 229376;
+        private uint PAGE3_START_ADDRESS = 229376;
         private uint PAGE4_START_ADDRESS = 294912;
-        private uint PAGE5_STRAT_ADDRESS = 360448;
+        private uint PAGE5_START_ADDRESS = 360448;
         private uint SIZE_OFFSET = 5;
         private uint CHECKSUM_OFFSET = 11;
         private uint PAGENO_OFFSET = 17;
@@ -251,7 +251,7 @@ namespace TuffFirmwareUpgrade
             this.fileGroup = new DevExpress.XtraBars.Ribbon.RibbonPageGroup();
             this.helpGroup = new DevExpress.XtraBars.Ribbon.RibbonPageGroup();
             this.instrumentPage = new DevExpress.XtraBars.Ribbon.RibbonPage();
-            this.optionsPage = new DevExpress.XtraBars.Ribbon.RibbonPageGroup();
+            this.optionsGroup = new DevExpress.XtraBars.Ribbon.RibbonPageGroup();
             this.ribbonStatusBar = new DevExpress.XtraBars.Ribbon.RibbonStatusBar();
             this.clientPanel = new DevExpress.XtraEditors.PanelControl();
             this.statusGroup = new DevExpress.XtraEditors.GroupControl();
@@ -363,17 +363,17 @@ namespace TuffFirmwareUpgrade
             // instrumentPage
             // 
             this.instrumentPage.Groups.AddRange(new DevExpress.XtraBars.Ribbon.RibbonPageGroup[] {
-            this.optionsPage});
+            this.optionsGroup});
             this.instrumentPage.KeyTip = "";
             this.instrumentPage.Name = "instrumentPage";
             this.instrumentPage.Text = "Instrument";
             // 
-            // optionsPage
+            // optionsGroup
             // 
-            this.optionsPage.ItemLinks.Add(this.communicationItem);
-            this.optionsPage.KeyTip = "";
-            this.optionsPage.Name = "optionsPage";
-            this.optionsPage.Text = "Options";
+            this.optionsGroup.ItemLinks.Add(this.communicationItem);
+            this.optionsGroup.KeyTip = "";
+            this.optionsGroup.Name = "optionsGroup";
+            this.optionsGroup.Text = "Options";
             // 
             // ribbonStatusBar
             // 
@@ -1197,12 +1197,12 @@ namespace TuffFirmwareUpgrade
         public string ReadFirmware()
         {
             string reply = null;
-            bool noResponse = false;
+            bool ackReply = false;
 
             // Reply with the trailing carriage return trimmed. It is null unless a CRC-valid ACK
             // frame came back, which OnDoWork treats as instrument not found unless engineering is
             // set.
-            SendCommand(GVERSION_COMMAND, true, out reply, out noResponse);
+            SendCommand(GVERSION_COMMAND, true, out reply, out ackReply);
             if (reply != null)
             {
                 reply = reply.TrimEnd('\r');
@@ -1462,7 +1462,7 @@ namespace TuffFirmwareUpgrade
         private bool SendRestartInDownload()
         {
             // Check for cancel clicked
-            for (int arg = 0; arg < RETRY_COUNT; arg++)
+            for (int index = 0; index < RETRY_COUNT; index++)
             {
                 if (CancelClicked)
                 {
@@ -1879,14 +1879,13 @@ namespace TuffFirmwareUpgrade
         public double ReadBatteryVoltage()
         {
             string reply = null;
-            bool noResponse = false;
+            bool ackReply = false;
             double val, voltage = double.MinValue;
 
             // Builds "gdata(0)", 8 characters, so the command fits in a single 8-byte payload.
-            SendCommand(GDATA_COMMAND + '0' + COMMAND_CLOSE_BRACKET, true, out reply, out noResponse);
-            // Parsed only when the ack flag returned into noResponse is true and reply is not
-            // null.
-            if (noResponse && (reply != null))
+            SendCommand(GDATA_COMMAND + '0' + COMMAND_CLOSE_BRACKET, true, out reply, out ackReply);
+            // Parsed only when the reply was acknowledged and is not null.
+            if (ackReply && (reply != null))
             {
                 string[] bits = reply.Split(',');
                 if (bits.Length >= 5)
@@ -2019,7 +2018,7 @@ namespace TuffFirmwareUpgrade
                 byte[] buffer = new byte[MAX_PACKET_SIZE];
                 int bufferSize = buffer.Length;
                 bool bufferWhole = false;
-                bool bufferSizeWhole = true;
+                bool bufferSizeUnknown = true;
                 Array.Clear(buffer, 0, buffer.Length);
 
                 long timeout = DateTime.Now.Ticks + 5000000;
@@ -2039,10 +2038,10 @@ namespace TuffFirmwareUpgrade
                         // stays at 69, the largest frame.
                         if (bufferPointer >= 3)
                         {
-                            if (bufferSizeWhole)
+                            if (bufferSizeUnknown)
                             {
                                 bufferSize = CalcBufferBlockSize(buffer[2]) + 5;
-                                bufferSizeWhole = false;
+                                bufferSizeUnknown = false;
                             }
                         }
                         if (bufferPointer >= bufferSize)
