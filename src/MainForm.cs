@@ -529,7 +529,7 @@ namespace TuffFirmwareUpgrade
             mainRibbon.Minimized = true;
 
             // Load last image file path
-            ImageFilePathText = IniFile.ReadString("mainForm", "path", SRGeneral.SelectImagePath);
+            ImageFilePathText = IniFile.ReadString(IniFile.MAIN_FORM, IniFile.PATH, SRGeneral.SelectImagePath);
         }
 
         private void MainForm_Shown(object sender, System.EventArgs e)
@@ -542,7 +542,7 @@ namespace TuffFirmwareUpgrade
             port.hideWarnings = false;
 
             // Get last settings
-            port.CommunicationSettings = IniFile.ReadString("communications", "settings", DEFAULT_SETTINGS).Split(',');
+            port.CommunicationSettings = IniFile.ReadString(IniFile.COMMUNICATIONS, IniFile.SETTINGS, DEFAULT_SETTINGS).Split(',');
 
             // IrDA means each comms is stand alone
             port.infraRed = true;
@@ -570,10 +570,10 @@ namespace TuffFirmwareUpgrade
             KillInstrumentCommunicationThread();
 
             // Save last image file path
-            IniFile.WriteString("mainForm", "path", ImageFilePathText);
+            IniFile.WriteString(IniFile.MAIN_FORM, IniFile.PATH, ImageFilePathText);
 
             // Save last settings
-            IniFile.WriteString("communications", "settings", string.Join(",", port.CommunicationSettings));
+            IniFile.WriteString(IniFile.COMMUNICATIONS, IniFile.SETTINGS, string.Join(",", port.CommunicationSettings));
 
             // Save settings to file
             if (IniFile.IsDirty)
@@ -950,7 +950,7 @@ namespace TuffFirmwareUpgrade
         private byte[] BuildCommand(string command)
         {
             // Calculate the buffer size
-            int blockSize = CalcBlockSizeMin((int)command.Length);
+            int blockSize = CalcBlockSizeMin(command.Length);
 
             // Build command
             byte[] block = new byte[MainForm.MAX_PACKET_SIZE];
@@ -1059,7 +1059,7 @@ namespace TuffFirmwareUpgrade
             // Work out length
             if (blockSizeCode <= 8)
             {
-                length = (byte)blockSizeCode;
+                length = blockSizeCode;
             }
             else if (blockSizeCode == 9)
             {
@@ -2465,14 +2465,14 @@ namespace TuffFirmwareUpgrade
                     case ECommunicationMode.UPGRADING:
                         // The "engineering" command-line switch lets the upgrade go ahead without
                         // a firmware reply, without a battery reading, and below BATTERY_CUT_OFF.
-                        engineering = CommandLine.ParameterExists("engineering");
+                        engineering = CommandLine.ParameterExists(CommandLine.ENGINEERING_MODE);
 
                         // Try to read the tuff firmware
-                        ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.LOOKING);
+                        ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.LOOKING);
                         form.CurrentFirmware = form.ReadFirmware();
                         if ((form.CurrentFirmware != null) | engineering)
                         {
-                            ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.FIRMWARE_YES);
+                            ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.FIRMWARE_YES);
 
                             // Defaults to Yes, but every compare result shows its own question, so
                             // the user's answer always decides.
@@ -2482,7 +2482,7 @@ namespace TuffFirmwareUpgrade
                             {
                                 case EFirmwareCompareResult.UNKNOWN:
                                     dResult = form.ShowApplicationMessageBox(SRGeneral.UnknownFirmwareQuestion, Application.ProductName + " - " + SRGeneral.Warning, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                                    ReportProgress((int)EProgressId.FILE_PROGRESS, (object)EFileProgress.UNKNOWN);
+                                    ReportProgress((int)EProgressId.FILE_PROGRESS, EFileProgress.UNKNOWN);
                                     break;
 
                                 case EFirmwareCompareResult.SAME:
@@ -2495,12 +2495,12 @@ namespace TuffFirmwareUpgrade
 
                                 case EFirmwareCompareResult.OLDER:
                                     dResult = form.ShowApplicationMessageBox(SRGeneral.OlderFirmwareQuestion, Application.ProductName + " - " + SRGeneral.Warning, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                                    ReportProgress((int)EProgressId.FILE_PROGRESS, (object)EFileProgress.OLDER);
+                                    ReportProgress((int)EProgressId.FILE_PROGRESS, EFileProgress.OLDER);
                                     break;
 
                                 case EFirmwareCompareResult.DIFFERENT_TYPE:
                                     dResult = form.ShowApplicationMessageBox(SRGeneral.DifferentFirmwareQuestion, Application.ProductName + " - " + SRGeneral.Warning, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                                    ReportProgress((int)EProgressId.FILE_PROGRESS, (object)EFileProgress.DIFFERENT_TYPE);
+                                    ReportProgress((int)EProgressId.FILE_PROGRESS, EFileProgress.DIFFERENT_TYPE);
                                     break;
                             }
 
@@ -2511,7 +2511,7 @@ namespace TuffFirmwareUpgrade
                                 double batVoltage = form.ReadBatteryVoltage();
                                 if (batVoltage >= 0 | engineering)
                                 {
-                                    ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.BATTERY_YES);
+                                    ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.BATTERY_YES);
 
                                     if (batVoltage >= BATTERY_CUT_OFF | engineering)
                                     {
@@ -2519,22 +2519,22 @@ namespace TuffFirmwareUpgrade
                                     }
                                     else
                                     {
-                                        ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.BATTERY_LOW);
+                                        ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.BATTERY_LOW);
                                     }
                                 }
                                 else
                                 {
-                                    ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.BATTERY_NO);
+                                    ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.BATTERY_NO);
                                 }
                             }
                             else
                             {
-                                ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.ABORTED_BY_USER);
+                                ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.ABORTED_BY_USER);
                             }
                         }
                         else
                         {
-                            ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, (object)ECommunicationProgress.FIRMWARE_NO);
+                            ReportProgress((int)EProgressId.COMMUNICATION_PROGRESS, ECommunicationProgress.FIRMWARE_NO);
                         }
                         break;
 
