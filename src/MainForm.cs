@@ -2231,9 +2231,7 @@ namespace TuffFirmwareUpgrade
                         return EFirmwareCompareResult.UNKNOWN;
                     }
 
-                    // Base numbers are only compared for equality, so adding 197000 to both sides
-                    // does not change the result.
-                    currentBase = 197000 + int.Parse(cfv.Substring(0, 3));
+                    currentBase = int.Parse(cfv.Substring(0, 3));
                     currentPage = int.Parse(cfv.Substring(4, 2));
                     if (cfv.Length >= (3 + 1 + 2 + 1 + 2))
                     {
@@ -2247,7 +2245,7 @@ namespace TuffFirmwareUpgrade
                         return EFirmwareCompareResult.UNKNOWN;
                     }
 
-                    imageBase = 197000 + int.Parse(cfv.Substring(0, 3));
+                    imageBase = int.Parse(cfv.Substring(0, 3));
                     imagePage = int.Parse(cfv.Substring(4, 2));
                     if (cfv.Length >= (3 + 1 + 2 + 1 + 2))
                     {

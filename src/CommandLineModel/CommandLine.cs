@@ -138,7 +138,7 @@ namespace TuffFirmwareUpgrade.CommandLineModel
 		public static bool ParameterExists(string key)
 		{
 			// This is true even when the parameter was given with no value.
-			return (!(dictionary[key] == null));
+			return (dictionary[key] != null);
 		}
 		#endregion
 	}

@@ -19,7 +19,7 @@ namespace TuffFirmwareUpgrade.ResourceModel
 		#region Private Variables
 
 		private static ResourceManager stringResources;
-		private static Assembly ass;
+		private static Assembly assembly;
 
 		#endregion
 
@@ -75,7 +75,7 @@ namespace TuffFirmwareUpgrade.ResourceModel
 			stringResources = new ResourceManager(Application.ProductName + ".Resources.Strings", Assembly.GetExecutingAssembly());
 
 			// Get the assembly which contains these resources
-			ass = Assembly.Load(Application.ProductName);
+			assembly = Assembly.Load(Application.ProductName);
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace TuffFirmwareUpgrade.ResourceModel
 				// The name is ProductName + "." + path; for example, "Icons.ApplicationIcon.ico"
 				// gives "<ProductName>.Icons.ApplicationIcon.ico". The stream is left open because
 				// an image from FromStream needs it for its lifetime.
-				Stream stream = ass.GetManifestResourceStream(Application.ProductName + @"." + path);
+				Stream stream = assembly.GetManifestResourceStream(Application.ProductName + @"." + path);
 				if (stream != null)
 				{
 					bitmap = (Bitmap)Bitmap.FromStream(stream);
@@ -124,7 +124,7 @@ namespace TuffFirmwareUpgrade.ResourceModel
 			Cursor cursor = null;
 			try
 			{
-				Stream stream = ass.GetManifestResourceStream(Application.ProductName + @"." + path);
+				Stream stream = assembly.GetManifestResourceStream(Application.ProductName + @"." + path);
 				if (stream != null)
 				{
 					cursor = new Cursor(stream);
@@ -152,7 +152,7 @@ namespace TuffFirmwareUpgrade.ResourceModel
 			Icon icon = null;
 			try
 			{
-				Stream stream = ass.GetManifestResourceStream(Application.ProductName + @"." + path);
+				Stream stream = assembly.GetManifestResourceStream(Application.ProductName + @"." + path);
 				if (stream != null)
 				{
 					icon = new Icon(stream);

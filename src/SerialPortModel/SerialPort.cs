@@ -253,10 +253,10 @@ namespace TuffFirmwareUpgrade.SerialPortModel
 			get
 			{
 				// Index 0 holds the port name, and index 1 holds "Y" or "N" for auto-detect.
-				string [] stngs = new string[2];
-				stngs[0] = this.PortName;
-				stngs[1] = this.AutoDetectUsb;
-				return stngs;
+				string [] settings = new string[2];
+				settings[0] = this.PortName;
+				settings[1] = this.AutoDetectUsb;
+				return settings;
 			}
 			set
 			{
@@ -691,10 +691,10 @@ namespace TuffFirmwareUpgrade.SerialPortModel
 											if (portName != null)
 											{
 												//verify our value is present in otherwise present physical adapters
-												List<string> sc = new List<string>(System.IO.Ports.SerialPort.GetPortNames());
+												List<string> portNames = new List<string>(System.IO.Ports.SerialPort.GetPortNames());
 												// Rejects a port name that the registry remembers
 												// but the system does not currently list.
-												if (sc.Contains(portName))
+												if (portNames.Contains(portName))
 												{
 													deviceName = portName;
 												}

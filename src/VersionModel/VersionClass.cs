@@ -32,7 +32,7 @@ namespace TuffFirmwareUpgrade.VersionModel
 		{
 			get {
 				// With the values above, this returns "197.126-02".
-				return (PROJECT_NUMBER + "." + ( DEVELOPMENT_NUMBER==DEVELOPMENT_NUMBER ? SHORT_VERSION_NUMBER : LONG_VERSION_NUMBER ));
+				return (PROJECT_NUMBER + "." + SHORT_VERSION_NUMBER);
 			}
 		}
 		#endregion
