@@ -2618,7 +2618,7 @@ namespace TuffFirmwareUpgrade
         }
         #endregion
 
-        #region Constants
+        #region Transfer state
         /// <summary>
         /// Static transfer state shared by CheckFile and every send step, so only one transfer can
         /// run at a time. CheckFile fills it on the UI thread before the worker starts, and after

@@ -124,7 +124,7 @@ namespace TuffFirmwareUpgrade.IniFileModel
 		}
 		#endregion
 
-		#region Static Mehods
+		#region Static Methods
 
 		/// <summary>
 		/// Method to initialise the IniFile.
